@@ -1,0 +1,13 @@
+using System;
+using System.Web.UI;
+
+namespace WebApplication1.Account
+{
+    public partial class ChangePassword : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Data.SqlClient;
+using System.Web.Security;
+using System.Web.UI;
+
+namespace WebApplication1.Account
+{
+    public partial class Register : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            string returnUrl = Request.QueryString["ReturnUrl"];
+            RegisterUser.ContinueDestinationPageUrl = IsLocalUrl(returnUrl) ? returnUrl : null;
+        }
+
+        private static bool IsLocalUrl(string url)
+        {
+            if (String.IsNullOrEmpty(url))
+            {
+                return false;
+            }
+            return (url[0] == '/' && (url.Length == 1 || (url[1] != '/' && url[1] != '\\')))
+                || (url.Length > 1 && url[0] == '~' && url[1] == '/');
+        }
+
+        protected void RegisterUser_CreatedUser(object sender, EventArgs e)
+        {
+
+            FormsAuthentication.SetAuthCookie(RegisterUser.UserName, false /* createPersistentCookie */);
+
+            string continueUrl = RegisterUser.ContinueDestinationPageUrl;
+            if (String.IsNullOrEmpty(continueUrl) || !IsLocalUrl(continueUrl))
+            {
+                continueUrl = "~/";
+            }
+            Response.Redirect(continueUrl);
+        }
+
+
+
+    }
+}
