@@ -1,0 +1,1 @@
+CREATE TABLE test1 (h1 nvarchar(50));
