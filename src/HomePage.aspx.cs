@@ -12,9 +12,9 @@ namespace WebApplication1
             // OpenConn falls back to the same key.
             PDB Pdb = new PDB("POS");
             string sql = "select h1 from test1";
-            // The result is never used and the connection is never closed here, so it stays open
-            // until it is collected.
             string result = Pdb.FirstCol(ref Conn, sql);
+            lblH1.Text = result;
+            Pdb.CloseConn(ref Conn);
 
         }
     }

@@ -217,9 +217,9 @@ public class PDB
                 sql = head;
                 for (j = 0; j <= dt.Columns.Count - 1; j++)
                 {
-                    // Each value goes through GetValue, so strings and dates are quoted and
-                    // numbers are written as they stand.
-                    sql = sql + GetValue(dt.Columns[j].DataType, dt.Rows[i][j].ToString()) + ",";
+                    // Each value goes through GetValue with its own type, so strings and dates are
+                    // quoted, numbers are written as they stand and an empty cell (DBNull) as null.
+                    sql = sql + GetValue(dt.Rows[i][j].GetType(), dt.Rows[i][j].ToString()) + ",";
                 }
                 sql = sql.Substring(0, sql.Length - 1);
                 sql += ")";
@@ -465,8 +465,7 @@ public class PDB
         }
         else if (DataType == Type.GetType("System.Int32") || DataType == Type.GetType("System.Decimal") || DataType == Type.GetType("System.Int64") || DataType == Type.GetType("System.Double"))
         {
-            // Numbers are inserted as raw text; an empty value from a null cell leaves an empty
-            // slot and breaks the statement.
+            // Numbers are inserted as raw text.
             return Value;
         }
         else

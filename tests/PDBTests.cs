@@ -77,9 +77,11 @@ namespace WebApplication1.Tests
             Assert.Equal("goods", dt.TableName);
             Assert.Equal(typeof(decimal), dt.Columns["price"].DataType);
             Pdb.RowAdd(ref dt, new ArrayList { 1, 2.5m, "Bob's", new DateTime(2024, 1, 2) });
+            Pdb.RowAdd(ref dt, new ArrayList { 2 });
             Assert.Equal(1, Pdb.InsertTable(ref Conn, dt));
             DataTable back = Pdb.GetDataTable(ref Conn, "select * from goods order by id");
             Assert.Equal(new object[] { 1, 2.5m, "Bob's", new DateTime(2024, 1, 2) }, back.Rows[0].ItemArray);
+            Assert.Equal(new object[] { 2, DBNull.Value, DBNull.Value, DBNull.Value }, back.Rows[1].ItemArray);
             Pdb.CloseConn(ref Conn);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -113,6 +114,17 @@ namespace WebApplication1.Tests
             Assert.Contains("Your password has been changed successfully.", page);
             Client = NewClient();
             Assert.Matches(Welcome(user), LogIn(user, "secret2"));
+        }
+
+        [Fact]
+        public void HomePageShowsTheH1OfTest1()
+        {
+            PDB Pdb = new PDB();
+            SqlConnection Conn = null;
+            Pdb.ExecuteSQl(ref Conn, "delete from test1");
+            Pdb.ExecuteSQl(ref Conn, "insert into test1 (h1) values ('Read from POS')");
+            Pdb.CloseConn(ref Conn);
+            Assert.Matches("<span id=\"[^\"]*lblH1\">Read from POS</span>", Get("HomePage.aspx"));
         }
 
         [Fact]
