@@ -9,7 +9,7 @@ for db in Membership POS; do
     [ -f src/App_Data/$db.db ] || sqlite3 src/App_Data/$db.db < src/App_Data/$db.sql
 done
 run=$(mktemp -d)
-trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"' EXIT
+trap 'kill $(jobs -p) 2>/dev/null; wait; rm -rf "$run"' EXIT
 trap 'exit 0' INT TERM
 python3 stubs/tds_sqlite.py 14330 src/App_Data/POS.db &
 fastcgi-mono-server4 --applications=/:"$PWD/src" --socket=tcp:127.0.0.1:9000 &

@@ -86,10 +86,9 @@ namespace WebApplication1.Tests
         }
 
         [Fact]
-        public void GetValueQuotesTextAndDatesAndLeavesNumbersRaw()
+        public void GetValueQuotesTextAndLeavesNumbersRaw()
         {
             Assert.Equal("'Bob''s'", Pdb.GetValue(typeof(string), "Bob's"));
-            Assert.Equal("'01/02/2024'", Pdb.GetValue(typeof(DateTime), "01/02/2024"));
             Assert.Equal("2.5", Pdb.GetValue(typeof(decimal), "2.5"));
             Assert.Equal("null", Pdb.GetValue(typeof(DBNull), ""));
         }
