@@ -32,7 +32,8 @@ EPOCH = datetime.datetime(1900, 1, 1)
 
 
 def b_varchar(text):
-    return bytes([len(text)]) + text.encode('utf-16-le')
+    data = text.encode('utf-16-le')
+    return bytes([len(data) // 2]) + data
 
 
 def env_change(kind, new, old):
@@ -46,7 +47,7 @@ def done(status, count=0, command=0):
 
 def error(message):
     text = message.encode('utf-16-le')
-    body = struct.pack('<iBBH', 50000, 1, 16, len(message)) + text + b_varchar('') + b_varchar('') + struct.pack('<i', 1)
+    body = struct.pack('<iBBH', 50000, 1, 16, len(text) // 2) + text + b_varchar('') + b_varchar('') + struct.pack('<i', 1)
     return b'\xaa' + struct.pack('<H', len(body)) + body
 
 
