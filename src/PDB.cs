@@ -453,24 +453,25 @@ public class PDB
     /// <returns>插入的最后类容</returns>
     public string GetValue(Type DataType, string Value)
     {
-        if (DataType == Type.GetType("System.String") || DataType == Type.GetType("System.DateTime"))
+        if (DataType == Type.GetType("System.String") || DataType == Type.GetType("System.DateTime") || DataType == Type.GetType("System.Boolean") || DataType == Type.GetType("System.Guid"))
         {
             // Doubling single quotes keeps values inside the SQL string literal; DateTime is
-            // quoted as text in the current culture format.
+            // quoted as text in the current culture format, bool as 'True' or 'False', which SQL
+            // Server converts to bit.
             return "'" + (Value ?? "").Replace("'", "''") + "'";
         }
         else if (DataType == Type.GetType("System.DBNull"))
         {
             return "null";
         }
-        else if (DataType == Type.GetType("System.Int32") || DataType == Type.GetType("System.Decimal") || DataType == Type.GetType("System.Int64") || DataType == Type.GetType("System.Double"))
+        else if (DataType == Type.GetType("System.Int32") || DataType == Type.GetType("System.Decimal") || DataType == Type.GetType("System.Int64") || DataType == Type.GetType("System.Double") || DataType == Type.GetType("System.Int16") || DataType == Type.GetType("System.Byte") || DataType == Type.GetType("System.Single"))
         {
             // Numbers are inserted as raw text.
             return Value;
         }
         else
         {
-            // Types not listed, such as bool, produce an empty value and the insert fails.
+            // Types not listed, such as byte[], produce an empty value and the insert fails.
             return "";
         }
     }
@@ -490,9 +491,9 @@ public class PDB
         string list = "";
         int Size = size;
         int pageEnd;
-        // Rounds the page count up, e.g. 25 records at 10 per page gives 3 pages; a size of 0
-        // throws.
-        if (countNum % Size == 0)
+        // Rounds the page count up, e.g. 25 records at 10 per page gives 3 pages, and no records
+        // still give one page; a size of 0 throws.
+        if (countNum % Size == 0 && countNum > 0)
         {
             sumPage = countNum / Size;
         }

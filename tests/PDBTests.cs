@@ -82,6 +82,17 @@ namespace WebApplication1.Tests
             DataTable back = Pdb.GetDataTable(ref Conn, "select * from goods order by id");
             Assert.Equal(new object[] { 1, 2.5m, "Bob's", new DateTime(2024, 1, 2) }, back.Rows[0].ItemArray);
             Assert.Equal(new object[] { 2, DBNull.Value, DBNull.Value, DBNull.Value }, back.Rows[1].ItemArray);
+
+            Pdb.ExecuteSQl(ref Conn, "create table if not exists flags (shown bit, small smallint, tiny tinyint, code uniqueidentifier)");
+            DataTable flags = new DataTable("flags");
+            flags.Columns.Add("shown", typeof(bool));
+            flags.Columns.Add("small", typeof(short));
+            flags.Columns.Add("tiny", typeof(byte));
+            flags.Columns.Add("code", typeof(Guid));
+            Guid code = Guid.NewGuid();
+            flags.Rows.Add(true, (short)3, (byte)5, code);
+            Assert.Equal(1, Pdb.InsertTable(ref Conn, flags));
+            Assert.Equal("1", Pdb.FirstCol(ref Conn, "select count(*) from flags where small = 3 and tiny = 5 and code = '" + code + "'"));
             Pdb.CloseConn(ref Conn);
         }
 
