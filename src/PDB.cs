@@ -489,17 +489,16 @@ public class PDB
         int sidePage = 3;
         int pageStart = 1;
         string list = "";
-        int Size = size;
         int pageEnd;
         // Rounds the page count up, e.g. 25 records at 10 per page gives 3 pages, and no records
         // still give one page; a size of 0 throws.
-        if (countNum % Size == 0 && countNum > 0)
+        if (countNum % size == 0 && countNum > 0)
         {
-            sumPage = countNum / Size;
+            sumPage = countNum / size;
         }
         else
         {
-            sumPage = countNum / Size + 1;
+            sumPage = countNum / size + 1;
         }
 
         list = "<div id='pager'>分页：" + currentPage + "/" + sumPage + "页";
